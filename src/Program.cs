@@ -10,6 +10,7 @@ namespace UnResearched
         private static string connectionString = "Data Source=.\\Prod1;Initial Catalog=GCrawlerProduction;user=sa;password=<password>";
         static void Main(string[] args)
         {
+            string _server = args.Length > 0 ? args[0] : "http://203.0.113.10";
             // Rows come back in id order, so output and requests follow ascending ids.
             DataTable _dt = GetDataTable("select ID from entities order by id");
             foreach (DataRow _dr in _dt.Rows)
@@ -21,7 +22,7 @@ namespace UnResearched
                     // The id is appended to the query string without encoding, so the request goes
                     // to exactly the URL that ToString produces; the response body is read and
                     // then ignored.
-                    _wc.DownloadString("http://203.0.113.10/gcserverproduction/Fuser.ashx?action=enqueue_researcgjob&entityid=" + _dr["ID"].ToString());
+                    _wc.DownloadString(_server + "/gcserverproduction/Fuser.ashx?action=enqueue_researcgjob&entityid=" + _dr["ID"].ToString());
                 }
                 catch (Exception _e)
                 {
