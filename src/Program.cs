@@ -18,7 +18,7 @@ namespace UnResearched
                 try
                 {
                     Console.WriteLine(_dr["ID"].ToString());
-                    WebClient _wc = new WebClient();
+                    using WebClient _wc = new WebClient();
                     // The id is appended to the query string without encoding, so the request goes
                     // to exactly the URL that ToString produces; the response body is read and
                     // then ignored.
